@@ -53,24 +53,24 @@ namespace CEActBatchSplitting
                         foreach (WorkflowDocument doc in docProcess.Attachments)
                         {
                             currDocCount++;
-                            // The page check runs before this document's pages are added, so a
-                            // group closes only after it has already gone past the page limit.
-                            // With a limit of 10 and documents of 6 pages each, the first group
-                            // takes 6 + 6 = 12 pages before the third document starts a new one.
-                            if (currPageCount > objType.MaxPageCount && objType.MaxPageCount > 0)
-                            {
-                                currDocCount = 1;
-                                currPageCount = 0;
-                                splitGroups.Add(currDocs);
-                                currDocs = new List<WorkflowDocument>();
-                            }
-
                             int docPageCount = 0;
                             foreach (Medium med in doc.Media)
                             {
                                 // Each medium counts as its largest page count across its OCR
                                 // results. A medium with no OCR results makes Max throw.
                                 docPageCount += med.OcrResults.Max(p => p.Pages.Count);
+                            }
+
+                            // A new group is started when adding this document's pages would pass
+                            // the page limit. With a limit of 10 and documents of 6 pages each,
+                            // 6 + 6 = 12 would pass it, so each document gets a group of its own.
+                            // A document with more pages than the limit still joins an empty group.
+                            if (currPageCount + docPageCount > objType.MaxPageCount && objType.MaxPageCount > 0 && currDocs.Any())
+                            {
+                                currDocCount = 1;
+                                currPageCount = 0;
+                                splitGroups.Add(currDocs);
+                                currDocs = new List<WorkflowDocument>();
                             }
                             currPageCount += docPageCount;
 

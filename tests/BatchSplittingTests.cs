@@ -85,6 +85,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FixedPageLimitTakesEachMediumsLargestOcrResultAndIsNotPassed()
+        {
+            WorkflowDocument a = Doc("A", 3, 3);
+            a.Media[0].OcrResults.Add(new OcrResult { Pages = { "" } });
+            DocumentProcess batch = Batch(a, Doc("B", 4), Doc("C", 6));
+            Fixed(batch, 0, 10);
+            Assert.Equal("A,B | C", Groups(batch));
+
+            batch = Batch(Doc("X", 6, 6), Doc("Y", 1));
+            Fixed(batch, 0, 10);
+            Assert.Equal("X | Y", Groups(batch));
+        }
+
+        [Fact]
         public void FixedWithoutLimitsOrWithOneGroupLeavesTheBatch()
         {
             DocumentProcess batch = Batch(Doc("A", 5), Doc("B", 5));
