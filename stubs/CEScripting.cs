@@ -64,12 +64,15 @@ namespace CEScripting
         public static string AddDocument(string folderName, string className, string text, bool newName)
         {
             string name = className;
-            for (int i = 1; newName && ClassNameExists(name); i++)
+            for (int i = 1; ClassNameExists(name); i++)
+            {
+                if (!newName)
+                    return name;
                 name = className + i;
+            }
             if (name != className)
                 text = Regex.Replace(text, @"\b" + Regex.Escape(className) + @"\b", name);
-            if (!ClassNameExists(name))
-                OverwriteDocument(folderName, name, text);
+            OverwriteDocument(folderName, name, text);
             return name;
         }
 
