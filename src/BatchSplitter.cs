@@ -57,8 +57,8 @@ namespace CEActBatchSplitting
                             foreach (Medium med in doc.Media)
                             {
                                 // Each medium counts as its largest page count across its OCR
-                                // results. A medium with no OCR results makes Max throw.
-                                docPageCount += med.OcrResults.Max(p => p.Pages.Count);
+                                // results. A medium with no OCR results yet counts no pages.
+                                docPageCount += med.OcrResults.Max(p => (int?)p.Pages.Count) ?? 0;
                             }
 
                             // A new group is started when adding this document's pages would pass

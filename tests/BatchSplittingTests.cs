@@ -96,6 +96,11 @@ namespace Tests
             batch = Batch(Doc("X", 6, 6), Doc("Y", 1));
             Fixed(batch, 0, 10);
             Assert.Equal("X | Y", Groups(batch));
+
+            // A medium with no OCR results yet counts no pages.
+            batch = Batch(Doc("X", 6), new WorkflowDocument { Name = "Z", Media = { new Medium() } }, Doc("Y", 5));
+            Fixed(batch, 0, 10);
+            Assert.Equal("X,Z | Y", Groups(batch));
         }
 
         [Fact]
