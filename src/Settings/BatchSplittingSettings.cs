@@ -60,11 +60,11 @@ namespace CEActBatchSplitting.Settings
             XmlElement xnMain = xml.CreateElement(this.GetType().FullName);
             xnMain = SaveBaseToXml(xml, xnMain);
 
-            XmlElement xnLogging = xml.CreateElement("BatchSplittingType");
+            XmlElement xnType = xml.CreateElement("BatchSplittingType");
             // The type is stored as its integer value, not its name. Reordering the enum members
             // would change the meaning of saved files.
-            xnLogging.InnerText = ((int)BatchSplittingType).ToString();
-            xnMain.AppendChild(xnLogging);
+            xnType.InnerText = ((int)BatchSplittingType).ToString();
+            xnMain.AppendChild(xnType);
                         
             xnMain.AppendChild(BatchSplittingTypeObject.SaveToXml(xml));
             return xnMain;

@@ -23,13 +23,13 @@ namespace CEActBatchSplitting.Settings
         {
             XmlElement xnMain = base.SaveToXml(xml);
 
-            XmlElement xnLogging = xml.CreateElement("MaxDocumentCount");
-            xnLogging.InnerText = MaxDocumentCount.ToString();
-            xnMain.AppendChild(xnLogging);
+            XmlElement xnCount = xml.CreateElement("MaxDocumentCount");
+            xnCount.InnerText = MaxDocumentCount.ToString();
+            xnMain.AppendChild(xnCount);
 
-            xnLogging = xml.CreateElement("MaxPageCount");
-            xnLogging.InnerText = MaxPageCount.ToString();
-            xnMain.AppendChild(xnLogging);
+            xnCount = xml.CreateElement("MaxPageCount");
+            xnCount.InnerText = MaxPageCount.ToString();
+            xnMain.AppendChild(xnCount);
 
             return xnMain;
         }
