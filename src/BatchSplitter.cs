@@ -116,14 +116,11 @@ namespace CEActBatchSplitting
                     if (scriptClass == null)
                         throw new Exception("Batch split script '" + objScript.ScriptClass + "' has no corresponding class in scripting solution");
 
-                    Action<string> LogMsg = new Action<string>(s => { progress.Report(new ProgressMessage(s, processId, ProgressTypes.Msg)); });
-                    Action<string> LogInfo = new Action<string>(s => { progress.Report(new ProgressMessage(s, processId, ProgressTypes.Info)); });
-
                     // The script class must derive from BatchSplittingScriptBase, or this cast
                     // throws.
                     BatchSplittingScriptBase obj = (BatchSplittingScriptBase)Activator.CreateInstance(scriptClass);
-                    obj.LogInfo = LogInfo;
-                    obj.LogMsg = LogMsg;
+                    obj.LogInfo = s => progress.Report(new ProgressMessage(s, processId, ProgressTypes.Info));
+                    obj.LogMsg = s => progress.Report(new ProgressMessage(s, processId, ProgressTypes.Msg));
                     obj.CancellationToken = ct;
 
                     obj.Batch = new SCProcess();
