@@ -118,20 +118,20 @@ namespace CEActBatchSplitting
 
                     // The script class must derive from BatchSplittingScriptBase, or this cast
                     // throws.
-                    BatchSplittingScriptBase obj = (BatchSplittingScriptBase)Activator.CreateInstance(scriptClass);
-                    obj.LogInfo = s => progress.Report(new ProgressMessage(s, processId, ProgressTypes.Info));
-                    obj.LogMsg = s => progress.Report(new ProgressMessage(s, processId, ProgressTypes.Msg));
-                    obj.CancellationToken = ct;
+                    BatchSplittingScriptBase script = (BatchSplittingScriptBase)Activator.CreateInstance(scriptClass);
+                    script.LogInfo = s => progress.Report(new ProgressMessage(s, processId, ProgressTypes.Info));
+                    script.LogMsg = s => progress.Report(new ProgressMessage(s, processId, ProgressTypes.Msg));
+                    script.CancellationToken = ct;
 
-                    obj.Batch = new SCProcess();
-                    obj.Batch.Initialize(docProcess);
+                    script.Batch = new SCProcess();
+                    script.Batch.Initialize(docProcess);
 
                     try
                     {
-                        List<List<SCDocument>> myList = obj.SplitBatch( obj.Batch );
-                        if ( myList != null )
+                        List<List<SCDocument>> scriptGroups = script.SplitBatch( script.Batch );
+                        if ( scriptGroups != null )
                         {
-                            foreach (List<SCDocument> docList in myList)
+                            foreach (List<SCDocument> docList in scriptGroups)
                             {
                                 // Script documents are turned back into workflow documents through
                                 // their Object. Any entry that is not a WorkflowDocument becomes
