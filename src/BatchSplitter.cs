@@ -42,10 +42,10 @@ namespace CEActBatchSplitting
             switch (settings.BatchSplittingType)
             {
                 case BatchSplittingTypes.Fixed:
-                    BatchSplittingTypeFixedCount objType = settings.BatchSplittingTypeObject as BatchSplittingTypeFixedCount;
+                    BatchSplittingTypeFixedCount objFixed = settings.BatchSplittingTypeObject as BatchSplittingTypeFixedCount;
                     // When both limits are zero or less, no groups are built, so the attachments
                     // stay as they are.
-                    if (objType.MaxDocumentCount > 0 || objType.MaxPageCount > 0)
+                    if (objFixed.MaxDocumentCount > 0 || objFixed.MaxPageCount > 0)
                     {
                         List<WorkflowDocument> currDocs = new List<WorkflowDocument>();
                         int currDocCount = 0;
@@ -65,7 +65,7 @@ namespace CEActBatchSplitting
                             // the page limit. With a limit of 10 and documents of 6 pages each,
                             // 6 + 6 = 12 would pass it, so each document gets a group of its own.
                             // A document with more pages than the limit still joins an empty group.
-                            if (currPageCount + docPageCount > objType.MaxPageCount && objType.MaxPageCount > 0 && currDocs.Any())
+                            if (currPageCount + docPageCount > objFixed.MaxPageCount && objFixed.MaxPageCount > 0 && currDocs.Any())
                             {
                                 currDocCount = 1;
                                 currPageCount = 0;
@@ -78,7 +78,7 @@ namespace CEActBatchSplitting
                             // document limit. The document's own pages are carried over as the new
                             // group's first page count. With a limit of 2, documents 1 and 2 share
                             // a group and document 3 starts the next one.
-                            if (currDocCount > objType.MaxDocumentCount && objType.MaxDocumentCount > 0)
+                            if (currDocCount > objFixed.MaxDocumentCount && objFixed.MaxDocumentCount > 0)
                             {
                                 currDocCount = 1;
                                 currPageCount = docPageCount;
