@@ -126,26 +126,19 @@ namespace CEActBatchSplitting
                     script.Batch = new SCProcess();
                     script.Batch.Initialize(docProcess);
 
-                    try
+                    List<List<SCDocument>> scriptGroups = script.SplitBatch( script.Batch );
+                    if ( scriptGroups != null )
                     {
-                        List<List<SCDocument>> scriptGroups = script.SplitBatch( script.Batch );
-                        if ( scriptGroups != null )
+                        foreach (List<SCDocument> docList in scriptGroups)
                         {
-                            foreach (List<SCDocument> docList in scriptGroups)
-                            {
-                                // Script documents are turned back into workflow documents through
-                                // their Object. Any entry that is not a WorkflowDocument becomes
-                                // null in its group.
-                                splitGroups.Add(docList.Select(p => p.Object as WorkflowDocument).ToList());
-                            }
+                            // Script documents are turned back into workflow documents through
+                            // their Object. Any entry that is not a WorkflowDocument becomes
+                            // null in its group.
+                            splitGroups.Add(docList.Select(p => p.Object as WorkflowDocument).ToList());
                         }
-                        else
-                            splitGroups = null; // if null, don't want to move any split groups
                     }
-                    catch (Exception)
-                    {
-                        throw;
-                    }
+                    else
+                        splitGroups = null; // if null, don't want to move any split groups
                     
                     break;
 
