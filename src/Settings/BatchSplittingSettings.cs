@@ -9,9 +9,6 @@ namespace CEActBatchSplitting.Settings
     public class BatchSplittingSettings : SettingsProfile
     {
         BatchSplittingTypes batchSplittingType;
-        public BatchSplittingSettings() : base()
-        {
-        }
 
         public BatchSplittingTypes BatchSplittingType
         {
